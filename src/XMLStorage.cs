@@ -694,7 +694,7 @@ namespace XMLStorage
 
                 textReader.MoveToContent();
 
-                while (textReader.Read())
+                do
                 {
                     if ((textReader.NodeType == XmlNodeType.Element) && (textReader.Name.Equals("Information")) && (textReader.HasAttributes))
                     {
@@ -709,6 +709,7 @@ namespace XMLStorage
                         break;
                     }
                 }
+                while (textReader.Read());
 
                 textReader.Close();
             }
