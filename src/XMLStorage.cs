@@ -251,13 +251,13 @@ namespace XMLStorage
             XMLStorage.mAccessFriendsMutex.WaitOne();
             List<FriendUnit> vReadUnit = new List<FriendUnit>();
 
-            sSelectedFriendsFilePath = sSelectedFriendsFilePath.Replace(@"file:\", "");
-            FileStream fileStream = new FileStream(sSelectedFriendsFilePath, FileMode.OpenOrCreate);
-            fileStream.Close();
-
             XmlTextReader textReader = null;
             try
             {
+                sSelectedFriendsFilePath = sSelectedFriendsFilePath.Replace(@"file:\", "");
+                FileStream fileStream = new FileStream(sSelectedFriendsFilePath, FileMode.OpenOrCreate);
+                fileStream.Close();
+
                 switch (type)
                 {
                     case 0:
@@ -294,13 +294,18 @@ namespace XMLStorage
                 while (textReader.Read());
 
             }
-            catch (Exception ex)
+            catch (Exception ex) when (textReader != null)
             {
             }
+            finally
+            {
+                if (textReader != null)
+                {
+                    textReader.Close();
+                }
 
-            textReader.Close();
-
-            XMLStorage.mAccessFriendsMutex.ReleaseMutex();
+                XMLStorage.mAccessFriendsMutex.ReleaseMutex();
+            }
 
             return vReadUnit;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading.Tasks;
 using Xunit;
 using Friend = XMLStorage.XMLStorage.FriendUnit;
 
@@ -130,6 +131,17 @@ namespace XMLStorageTests
             xStorage.ClearFriendsFromFacebookFriends();
             Assert.Empty(xStorage.ReadFriend(2));
             Assert.Single(xStorage.ReadFriend(0));
+        }
+
+        [Fact]
+        public void ReadFriendFreesTheMutexWhenTheFolderIsGone()
+        {
+            XMLStorage.XMLStorage xStorage = new XMLStorage.XMLStorage();
+            Directory.Delete(sAppData, true);
+
+            Assert.Throws<DirectoryNotFoundException>(() => xStorage.ReadFriend(0));
+            Directory.CreateDirectory(sAppData);
+            Assert.True(Task.Run(() => xStorage.ReadFriend(0)).Wait(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
