@@ -536,6 +536,7 @@ namespace XMLStorage
                 if ((tempList[count].sFacebookUid == uid) || (tempList[count].sFlickrUid == uid))
                 {
                     tempList.RemoveAt(count);
+                    count--;
                 }
             }
 
