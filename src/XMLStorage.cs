@@ -363,11 +363,11 @@ namespace XMLStorage
         {
             MyAccount readMyAccout = new MyAccount();
 
+            XmlTextReader textReader = null;
             try
             {
                 sMyAccountFilePath = sMyAccountFilePath.Replace(@"file:\", "");
 
-                XmlTextReader textReader = null;
                 textReader = new XmlTextReader(sMyAccountFilePath);
                 textReader.XmlResolver = null;
 
@@ -419,6 +419,10 @@ namespace XMLStorage
             }
             catch (Exception ex)
             {
+                if (textReader != null)
+                {
+                    textReader.Close();
+                }
             }
 
             return readMyAccout;
@@ -602,11 +606,11 @@ namespace XMLStorage
         {
             List<SharingFriendUnit> vSharingUnit = new List<SharingFriendUnit>();
 
+            XmlTextReader textReader = null;
             try
             {
                 sSharingFriendFilePath = sSharingFriendFilePath.Replace(@"file:\", "");
 
-                XmlTextReader textReader = null;
                 textReader = new XmlTextReader(sSharingFriendFilePath);
                 textReader.XmlResolver = null;
 
@@ -638,6 +642,10 @@ namespace XMLStorage
             }
             catch (Exception ex)
             {
+                if (textReader != null)
+                {
+                    textReader.Close();
+                }
             }
 
             return vSharingUnit;
@@ -690,11 +698,11 @@ namespace XMLStorage
         {
             SNSCommonUnit commonUnit = new SNSCommonUnit();
 
+            XmlTextReader textReader = null;
             try
             {
                 sSNSCommonFilePath = sSNSCommonFilePath.Replace(@"file:\", "");
 
-                XmlTextReader textReader = null;
                 textReader = new XmlTextReader(sSNSCommonFilePath);
                 textReader.XmlResolver = null;
 
@@ -721,6 +729,10 @@ namespace XMLStorage
             }
             catch (Exception ex)
             {
+                if (textReader != null)
+                {
+                    textReader.Close();
+                }
             }
 
             return commonUnit;
