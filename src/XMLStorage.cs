@@ -121,7 +121,7 @@ namespace XMLStorage
                 textWriter.WriteComment("SNS Friend Information List");
                 textWriter.WriteStartElement("SNS_Friend_List");
 
-                FriendUnit xUnit = new FriendUnit();
+                FriendUnit xUnit;
                 for (int count = 0; count < list.Count; count++)
                 {
                     textWriter.WriteStartElement("SNS_Friend");
@@ -432,8 +432,7 @@ namespace XMLStorage
         #region ClearFriends
         public void ClearFriendsFromFlickrFriends()
         {
-            List<FriendUnit> tempList = new List<FriendUnit>();
-            tempList = ReadFriend(1);
+            List<FriendUnit> tempList = ReadFriend(1);
 
             tempList.Clear();
 
@@ -442,8 +441,7 @@ namespace XMLStorage
 
         public void ClearFriendsFromFacebookFriends()
         {
-            List<FriendUnit> tempList = new List<FriendUnit>();
-            tempList = ReadFriend(2);
+            List<FriendUnit> tempList = ReadFriend(2);
 
             tempList.Clear();
 
@@ -452,8 +450,7 @@ namespace XMLStorage
 
         public void ClearFriendsFromSelected(int type)
         {
-            List<FriendUnit> tempList = new List<FriendUnit>();
-            tempList = ReadFriend(0);
+            List<FriendUnit> tempList = ReadFriend(0);
 
             switch (type)
             {
@@ -532,8 +529,7 @@ namespace XMLStorage
 
         public void DeleteFriendFromSelected(String uid)
         {
-            List<FriendUnit> tempList = new List<FriendUnit>();
-            tempList = ReadFriend(0);
+            List<FriendUnit> tempList = ReadFriend(0);
 
             for (int count = 0; count < tempList.Count; count++)
             {
@@ -653,8 +649,7 @@ namespace XMLStorage
 
         public void RemoveFromSharingFriends(int index)
         {
-            List<SharingFriendUnit> lSharingUnit = new List<SharingFriendUnit>();
-            lSharingUnit = ReadSharingFrineds();
+            List<SharingFriendUnit> lSharingUnit = ReadSharingFrineds();
 
             lSharingUnit.RemoveAt(index);
 
